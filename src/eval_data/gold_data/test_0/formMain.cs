@@ -1,0 +1,354 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Json;
+using System.Text;
+using System.Windows.Forms;
+
+namespace TestInterface
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new formMain());
+        }
+    }
+
+    [DataContract(Namespace = "TestInterface")]
+    class Result
+    {
+        [DataMember(Order = 0)]
+        public bool success { get; set; }
+        [DataMember(Order = 1)]
+        public Content content { get; set; }
+    }
+
+    [DataContract(Namespace = "TestInterface")]
+    class Content
+    {
+        [DataMember(Order = 0)]
+        public string title { get; set; }
+        [DataMember(Order = 1)]
+        public Additional additional { get; set; }
+        [DataMember(Order = 2)]
+        public Dictionary<string, object> details { get; set; }
+    }
+
+    [DataContract(Namespace = "TestInterface")]
+    class Additional
+    {
+        [DataMember(Order = 0)]
+        public object um_per_pix { get; set; }
+
+        [DataMember(Order = 1)]
+        public object zoom_key { get; set; }
+        [DataMember(Order = 2)]
+        public object pred_image { get; set; }
+
+    }
+
+    class Utils
+    {
+        public static T Deserialize<T>(string json)
+        {
+            T instance = Activator.CreateInstance<T>();
+            using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(json)))
+            {
+                DataContractJsonSerializer ser = new DataContractJsonSerializer(instance.GetType());
+                return (T)ser.ReadObject(ms);
+            }
+        }
+
+        public static string decodeImageToBase64(string path)
+        {
+            string base64Str = "";
+            try
+            {
+                //Convert JPEG Image to a Base64 String Using C#
+                Bitmap bmp = new Bitmap(path);
+                MemoryStream ms = new MemoryStream();
+                bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                byte[] arr = new byte[ms.Length];
+                ms.Position = 0;
+                ms.Read(arr, 0, (int)ms.Length);
+                ms.Close();
+                bmp.Dispose();
+                base64Str = Base64Encode(Encoding.UTF8, arr);
+            }
+            catch (Exception ex)
+            {
+                string errormessage = ex.Message;
+            }
+            return base64Str;
+        }
+
+        /// <summary>
+        /// Base64code
+        /// </summary>
+        /// <param name="encodeType">encoding type</param>
+        /// <param name="source">to be coding bytes</param>
+        /// <returns>base64Str</returns>
+        public static string Base64Encode(Encoding encodeType, byte[] source)
+        {
+            string encode = string.Empty;
+            try
+            {
+                encode = Convert.ToBase64String(source);
+            }
+            catch
+            {
+                encode = "";
+            }
+            return encode;
+        }
+        /// <summary>
+        /// Base64code
+        /// </summary>
+        /// <param name="encodeType">encoding type</param>
+        /// <param name="source">to be coding str</param>
+        /// <returns>base64Str</returns>
+        public static string Base64Encode(Encoding encodeType, string source)
+        {
+            string encode = string.Empty;
+            byte[] bytes = encodeType.GetBytes(source);
+            try
+            {
+                encode = Convert.ToBase64String(bytes);
+            }
+            catch
+            {
+                encode = source;
+            }
+            return encode;
+        }
+        /// <summary>
+        /// Base64decoding
+        /// </summary>
+        /// <param name="encodeType">encoding type</param>
+        /// <param name="result">to be decoding str</param>
+        /// <returns>decoded str</returns>
+        public static string Base64Decode(Encoding encodeType, string result)
+        {
+            string decode = string.Empty;
+            byte[] bytes = Convert.FromBase64String(result);
+            try
+            {
+                decode = encodeType.GetString(bytes);
+            }
+            catch
+            {
+                decode = result;
+            }
+            return decode;
+        }
+    }
+
+    class TransformMatrix
+    {
+        int view_width, view_height;
+
+        public int View_width
+        {
+            get { return view_width; }
+            set { view_width = value; }
+        }
+        public int View_height
+        {
+            get { return view_height; }
+            set { view_height = value; }
+        }
+
+        int image_width, image_height;
+
+        public int Image_width
+        {
+            get { return image_width; }
+            set { image_width = value; }
+        }
+        public int Image_height
+        {
+            get { return image_height; }
+            set { image_height = value; }
+        }
+
+        float scale;
+
+        public float Scale
+        {
+            get { return scale; }
+            set { scale = value; }
+        }
+
+        public void SetArgs(int vw, int vh, int iw, int ih, float scale)
+        {
+            this.view_height = vh;
+            this.view_width = vw;
+            this.image_width = iw;
+            this.image_height = ih;
+            this.scale = scale;
+        }
+
+        Matrix matrxi = new Matrix();
+        public Matrix GetMatrix()
+        {
+            matrxi.Scale(scale, scale);
+            matrxi.Translate((view_width - scale * image_width) / (scale * 2), (view_height - scale * image_height) / (scale * 2));
+            return matrxi;
+        }
+        public Point[] TransformPoints(Point[] points)
+        {
+            matrxi.Reset();
+            matrxi.Scale(scale, scale);
+            matrxi.Translate((view_width - scale * image_width) / (scale * 2), (view_height - scale * image_height) / (scale * 2));
+            matrxi.TransformPoints(points);
+            matrxi.Reset();
+            return points;
+        }
+    }
+
+    class Viewport
+    {
+        // property
+        bool isEnabled = false;
+        public bool IsEnabled
+        {
+            get { return isEnabled; }
+            set { isEnabled = value; }
+        }
+
+        string type = "C";
+        public string Type { get => type; set => type = value; }
+
+        float size = 70;
+        public float Size { get => size; set => size = value; }
+
+        float cx, cy;
+        public float CX { get => cx; set => cx = value; }
+        public float CY { get => cy; set => cy = value; }
+
+        //um/pixel logic size / pixel size
+        float um_per_pix;
+        public float Um_per_pix { get => um_per_pix; set => um_per_pix = value; }
+        int zoom_key;
+        public int Zoom_key { get => zoom_key; set => zoom_key = value; }
+        TransformMatrix matrix;
+        public TransformMatrix Matrix { get => matrix; set => matrix = value; }
+
+        Cursor cursor = Cursors.Default;
+        public Cursor GetCursor()
+        {
+            return cursor;
+        }
+
+
+        Point orgin = new Point();
+        bool isDown = false;
+        int x1, y1, x2, y2;
+        public void MouseDown(int x, int y)
+        {
+            if (um_per_pix < 0.00001f || matrix == null || !isEnabled || zoom_key == 0) return;
+            orgin.X = x; orgin.Y = y;
+            isDown = true;
+            cursor = Cursors.NoMove2D;
+        }
+        public void MouseMove(int x, int y)
+        {
+            if (um_per_pix < 0.00001f || matrix == null || !isEnabled || zoom_key == 0) return;
+            if (isDown)
+            {
+                float sizepix = GetSizePixcel();
+                Point[] points = new Point[] {
+                    new Point(0,0), new Point(matrix.Image_width, matrix.Image_height)
+                };
+                int x_ = x - orgin.X, y_ = y - orgin.Y;
+                cx += x_ / matrix.Scale;
+                cy += y_ / matrix.Scale;
+                orgin.Y = y;
+                orgin.X = x;
+                if (cx <= (points[0].X + sizepix / 2 + 0.5f)) cx = points[0].X + sizepix / 2 + 0.5f;
+                else if (cx >= (points[1].X - sizepix / 2 - 0.5f)) cx = points[1].X - sizepix / 2 - 0.5f;
+                if (cy <= (points[0].Y + sizepix / 2 + 0.5f)) cy = points[0].Y + sizepix / 2 + 0.5f;
+                else if (cy >= (points[1].Y - sizepix / 2 - 0.5f)) cy = points[1].Y - sizepix / 2 - 0.5f;
+            }
+        }
+        public void MouseUp(float x, float y)
+        {
+            isDown = false;
+            cursor = Cursors.Default;
+        }
+
+        public void DrawViewport(Graphics g)
+        {
+            if (um_per_pix < 0.00001f || matrix == null || !isEnabled || zoom_key == 0) return;
+            float penStroke = 1;
+            float zoom_penStroke = zoom_key * 50f; //µm
+
+            float sizepix = GetSizePixcel();
+            if (isEnabled)
+            {
+                Pen pen = new Pen(Color.FromArgb(125, Color.Green), penStroke);
+                Pen zoom_pen = new Pen(Color.FromArgb(125, Color.Red), zoom_penStroke);
+                Point[] points = new Point[] { new Point((int)cx, (int)cy) };
+                x1 = (int)(points[0].X - penStroke / 2 - sizepix / 2);
+                y1 = (int)(points[0].Y - penStroke / 2 - sizepix / 2);
+                x2 = (int)(points[0].X - zoom_penStroke / 2 - sizepix / 2);
+                y2 = (int)(points[0].Y - zoom_penStroke / 2 - sizepix / 2);
+                if (type == "C")
+                {
+                    g.DrawEllipse(pen, x1, y1, sizepix + penStroke, sizepix + penStroke);
+                    g.DrawEllipse(zoom_pen, x2, y2, sizepix + zoom_penStroke, sizepix + zoom_penStroke);
+                }
+                else
+                {
+                    g.DrawRectangle(pen, x1, y1, sizepix + penStroke, sizepix + penStroke);
+                    g.DrawRectangle(zoom_pen, x2, y2, sizepix + zoom_penStroke, sizepix + zoom_penStroke);
+                }
+                g.ResetTransform();
+
+                Font font = new Font(new FontFamily("Microsoft Yahei"), 16, FontStyle.Regular, GraphicsUnit.Pixel);
+                string str = this.ToJson();
+                SizeF size = g.MeasureString(str, font);
+                RectangleF rect = new RectangleF(0, 0, size.Width, size.Height);
+                g.DrawString(str, font, Brushes.Blue, rect);
+            }
+        }
+
+        public void Enable()
+        {
+            isEnabled = true;
+        }
+        public void Disable()
+        {
+            isEnabled = false;
+        }
+
+        public float GetSizePixcel()
+        {
+            return size * 1000 / zoom_key / um_per_pix; //pixel
+        }
+
+        public string ToJson()
+        {
+            float sizepixel = GetSizePixcel();
+            Point[] points = new Point[] {
+                new Point(x1, y1), new Point((int)(x1+sizepixel), (int)(y1+sizepixel))
+            };
+            StringBuilder sb = new StringBuilder();
+            sb.Append("{");
+            sb.Append("\"type\":\"" + type + "\",");
+            sb.Append("\"x\":" + points[0].X.ToString() + ",\"y\":" + points[0].Y.ToString() + ",\"w\":" + (points[1].X - points[0].X).ToString() + ",\"h\":" + (points[1].Y - points[0].Y).ToString());
+            sb.Append("}");
+            return sb.ToString();
+        }
+    }
+}
