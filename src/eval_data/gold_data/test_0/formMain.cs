@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
+using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
 namespace TestInterface
@@ -21,6 +23,138 @@ namespace TestInterface
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new formMain());
+        }
+    }
+
+    public partial class formMain : Form
+    {
+        TransformMatrix matrix = new TransformMatrix();
+        Viewport viewport = new Viewport();
+        PredResult predResult = new PredResult();
+        Image image;
+        string imagePath;
+        string predType;
+        dynamic jsonResult;
+
+        public formMain()
+        {
+            InitializeComponent();
+            cmbType.SelectedIndex = 0;
+            viewport.Matrix = matrix;
+            predResult.Matrix = matrix;
+        }
+
+        private void btnOpen_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.Filter = "Image files|*.jpg;*.jpeg;*.png;*.bmp;*.tif;*.tiff";
+            if (dialog.ShowDialog() == DialogResult.OK)
+                OpenImage(dialog.FileName);
+        }
+
+        internal void OpenImage(string path)
+        {
+            image = Image.FromFile(path);
+            imagePath = path;
+            jsonResult = null;
+            txtResult.Text = "";
+            viewport.CX = image.Width / 2f;
+            viewport.CY = image.Height / 2f;
+            pictureBox_Resize(null, null);
+        }
+
+        // 图像适应窗口并居中
+        private void pictureBox_Resize(object sender, EventArgs e)
+        {
+            if (image == null) return;
+            float scale = Math.Min((float)pictureBox.Width / image.Width, (float)pictureBox.Height / image.Height);
+            matrix.SetArgs(pictureBox.Width, pictureBox.Height, image.Width, image.Height, scale);
+            pictureBox.Invalidate();
+        }
+
+        private void pictureBox_Paint(object sender, PaintEventArgs e)
+        {
+            if (image == null) return;
+            Graphics g = e.Graphics;
+            g.Transform = matrix.GetMatrix();
+            g.DrawImage(image, 0, 0, image.Width, image.Height);
+            viewport.DrawViewport(g);
+            if (predType == "zzsb") predResult.drawZzsb(g, jsonResult);
+            if (predType == "bzpj") predResult.drawBzpj(g, jsonResult);
+        }
+
+        private void btnZzsb_Click(object sender, EventArgs e)
+        {
+            Predict("zzsb");
+        }
+
+        private void btnBzpj_Click(object sender, EventArgs e)
+        {
+            Predict("bzpj");
+        }
+
+        // POST图像到服务器的zzsb或bzpj
+        internal void Predict(string type)
+        {
+            if (imagePath == null)
+            {
+                txtResult.Text = "No image opened";
+                return;
+            }
+            string body = "{\"image\":\"" + Utils.decodeImageToBase64(imagePath) + "\"";
+            if (type == "bzpj")
+                body += ",\"viewport\":" + viewport.ToJson();
+            body += "}";
+            jsonResult = null;
+            try
+            {
+                WebClient client = new WebClient();
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                string json = client.UploadString(txtServer.Text + type, body);
+                txtResult.Text = json;
+                Additional additional = Utils.Deserialize<Result>(json).content?.additional;
+                if (additional != null)
+                {
+                    viewport.Um_per_pix = Convert.ToSingle(additional.um_per_pix);
+                    viewport.Zoom_key = Convert.ToInt32(additional.zoom_key);
+                }
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
+                serializer.RegisterConverters(new[] { new DynamicJsonConverter() });
+                jsonResult = serializer.Deserialize(json, typeof(object));
+                predType = type;
+            }
+            catch (Exception ex)
+            {
+                txtResult.Text = ex.Message;
+            }
+            pictureBox.Invalidate();
+        }
+
+        private void viewport_Changed(object sender, EventArgs e)
+        {
+            if (chkViewport.Checked) viewport.Enable();
+            else viewport.Disable();
+            viewport.Type = cmbType.Text;
+            viewport.Size = (float)numSize.Value;
+            pictureBox.Invalidate();
+        }
+
+        private void pictureBox_MouseDown(object sender, MouseEventArgs e)
+        {
+            viewport.MouseDown(e.X, e.Y);
+            pictureBox.Cursor = viewport.GetCursor();
+        }
+
+        private void pictureBox_MouseMove(object sender, MouseEventArgs e)
+        {
+            viewport.MouseMove(e.X, e.Y);
+            if (e.Button != MouseButtons.None) pictureBox.Invalidate();
+        }
+
+        private void pictureBox_MouseUp(object sender, MouseEventArgs e)
+        {
+            viewport.MouseUp(e.X, e.Y);
+            pictureBox.Cursor = viewport.GetCursor();
         }
     }
 
@@ -201,6 +335,7 @@ namespace TestInterface
         Matrix matrxi = new Matrix();
         public Matrix GetMatrix()
         {
+            matrxi.Reset();
             matrxi.Scale(scale, scale);
             matrxi.Translate((view_width - scale * image_width) / (scale * 2), (view_height - scale * image_height) / (scale * 2));
             return matrxi;
