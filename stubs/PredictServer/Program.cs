@@ -1,5 +1,6 @@
 // Stand-in for the prediction server that TestInterface talks to: POST /zzsb finds the
-// dark regions of the image, POST /bzpj gives the dark share inside the viewport.
+// dark regions of the image, POST /bzpj gives the dark share inside the viewport
+// ("no viewport" when it is sent as null).
 // Usage: PredictServer.exe [port] [um_per_pix] [zoom_key]   (defaults 8000 2 100)
 using System;
 using System.Collections.Generic;
@@ -54,6 +55,8 @@ namespace PredictServer
                 object image;
                 if (!request.TryGetValue("image", out image) || "".Equals(image))
                     return Failure(serializer, "no image");
+                if (path == "/bzpj" && request["viewport"] == null)
+                    return Failure(serializer, "no viewport");
                 bool[,] dark;
                 try
                 {

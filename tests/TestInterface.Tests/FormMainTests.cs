@@ -120,7 +120,13 @@ namespace TestInterface.Tests
         public void BzpjGivesDarkShareOfDraggedViewport()
         {
             formMain form = OpenShapes();
+            TextBox result = Find<TextBox>(form, "txtResult");
+            // no field before an answer gives the scale, nor while it is hidden
+            form.Predict("bzpj");
+            Assert.Contains("no viewport", result.Text);
             form.Predict("zzsb");
+            form.Predict("bzpj");
+            Assert.Contains("no viewport", result.Text);
             Find<CheckBox>(form, "chkViewport").Checked = true;
             PictureBox view = Find<PictureBox>(form, "pictureBox");
             Mouse(view, "OnMouseDown", 300, 200);
@@ -129,7 +135,7 @@ namespace TestInterface.Tests
             Paint(form);
             form.Predict("bzpj");
             // a 350 pixel circle stopped at the right edge holds the whole dark circle (r 70.5) and none of the square
-            string share = Regex.Match(Find<TextBox>(form, "txtResult").Text, "dark share ([0-9.]+)").Groups[1].Value;
+            string share = Regex.Match(result.Text, "dark share ([0-9.]+)").Groups[1].Value;
             Assert.InRange(double.Parse(share, CultureInfo.InvariantCulture), 0.157, 0.167);
         }
     }

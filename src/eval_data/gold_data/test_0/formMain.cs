@@ -474,6 +474,7 @@ namespace TestInterface
 
         public string ToJson()
         {
+            if (um_per_pix < 0.00001f || matrix == null || !isEnabled || zoom_key == 0) return "null"; //not shown, no field
             float sizepixel = GetSizePixcel();
             Point[] points = new Point[] {
                 new Point(x1, y1), new Point((int)(x1+sizepixel), (int)(y1+sizepixel))
