@@ -332,21 +332,21 @@ namespace TestInterface
             this.scale = scale;
         }
 
-        Matrix matrxi = new Matrix();
+        Matrix matrix = new Matrix();
         public Matrix GetMatrix()
         {
-            matrxi.Reset();
-            matrxi.Scale(scale, scale);
-            matrxi.Translate((view_width - scale * image_width) / (scale * 2), (view_height - scale * image_height) / (scale * 2));
-            return matrxi;
+            matrix.Reset();
+            matrix.Scale(scale, scale);
+            matrix.Translate((view_width - scale * image_width) / (scale * 2), (view_height - scale * image_height) / (scale * 2));
+            return matrix;
         }
         public Point[] TransformPoints(Point[] points)
         {
-            matrxi.Reset();
-            matrxi.Scale(scale, scale);
-            matrxi.Translate((view_width - scale * image_width) / (scale * 2), (view_height - scale * image_height) / (scale * 2));
-            matrxi.TransformPoints(points);
-            matrxi.Reset();
+            matrix.Reset();
+            matrix.Scale(scale, scale);
+            matrix.Translate((view_width - scale * image_width) / (scale * 2), (view_height - scale * image_height) / (scale * 2));
+            matrix.TransformPoints(points);
+            matrix.Reset();
             return points;
         }
     }
